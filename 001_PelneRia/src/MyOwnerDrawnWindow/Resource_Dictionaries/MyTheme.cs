@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Windows.Shell;
 using Caliburn.Micro;
 using PelneRia.Services;
 
