@@ -2,6 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using Xunit;
+
+// PelneRia keeps its project in static GlobalData, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace PelneRia.Tests
 {

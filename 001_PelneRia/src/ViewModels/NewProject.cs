@@ -49,6 +49,41 @@ namespace PelneRia.ViewModels
         public double AlreadyUseRomSize { get; set; }
         public bool SBCEncode { get; set; }
         public string Version { get; set; } 
+
+        const string HvwSection = "MCUInfo";
+
+        /// <summary>
+        /// Writes the MCU information into a project file (Project.hvw).
+        /// </summary>
+        public void Write(string hvwPath)
+        {
+            IniFiles hvw = new IniFiles(hvwPath);
+            hvw.IniWritevalue(HvwSection, "MCUName", MCUName);
+            hvw.IniWritevalue(HvwSection, "ProjectType", ProjectType);
+            hvw.IniWritevalue(HvwSection, "Format", Format);
+            hvw.IniWritevalue(HvwSection, "SoundOutput", SoundOutput);
+            hvw.IniWritevalue(HvwSection, "FlashType", FlashType.ToString());
+            hvw.IniWritevalue(HvwSection, "FlashRom", FlashRom.ToString());
+            hvw.IniWritevalue(HvwSection, "SBCEncode", SBCEncode.ToString());
+            hvw.IniWritevalue(HvwSection, "Version", Version);
+        }
+
+        /// <summary>
+        /// Reads the MCU information back from a project file; the flash usage starts from 0.
+        /// </summary>
+        public void Read(string hvwPath)
+        {
+            IniFiles hvw = new IniFiles(hvwPath);
+            MCUName = hvw.IniReadvalue(HvwSection, "MCUName");
+            ProjectType = hvw.IniReadvalue(HvwSection, "ProjectType");
+            Format = hvw.IniReadvalue(HvwSection, "Format");
+            SoundOutput = hvw.IniReadvalue(HvwSection, "SoundOutput");
+            FlashType = hvw.IniReadvalue(HvwSection, "FlashType") == true.ToString();
+            FlashRom = GlobalFuntion.String2Int(hvw.IniReadvalue(HvwSection, "FlashRom"));
+            SBCEncode = hvw.IniReadvalue(HvwSection, "SBCEncode") == true.ToString();
+            Version = hvw.IniReadvalue(HvwSection, "Version");
+            AlreadyUseRomSize = 0;
+        }
     }
     /// <summary>
     /// 新建工程ViewModel
