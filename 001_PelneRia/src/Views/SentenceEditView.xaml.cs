@@ -1,8 +1,10 @@
 namespace PelneRia.Views
 {
 
+    using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Automation.Peers;
+    using PelneRia.ViewModels;
 
     public partial class SentenceEditView : UserControl
     {
@@ -30,7 +32,21 @@ namespace PelneRia.Views
 
         private void DataGrid0_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
-
+            ViewModel.DataGridLoad(sender, e);
         }
+
+        SentenceEditViewModel ViewModel => (SentenceEditViewModel)DataContext;
+
+        private void Function_Click(object sender, RoutedEventArgs e) => ViewModel.FunctionClick(sender, e);
+
+        private void FunctionInsert_Click(object sender, RoutedEventArgs e) => ViewModel.FunctionInsertClick();
+
+        private void Stop_Click(object sender, RoutedEventArgs e) => ViewModel.StopPlay();
+
+        private void Addbtn_Click(object sender, RoutedEventArgs e) => ViewModel.AddbtnClick(sender, e);
+
+        private void SentenceAddbtn_Click(object sender, RoutedEventArgs e) => ViewModel.SentenceAddbtnClick(sender, e);
+
+        private void SentenceName_LostFocus(object sender, RoutedEventArgs e) => ViewModel.LostEditFocus(sender, e);
     }
 }

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using PelneRia.ViewModels;
 
 namespace PelneRia.Views
 {
@@ -9,17 +10,17 @@ namespace PelneRia.Views
     public partial class VoiceEditView 
     {
         /// <summary>
-        /// Only loads the XAML, which holds one DataGrid named DataGrid.
+        /// The voice list: a row a voice, then the "+" row that imports voices.
         /// </summary>
         public VoiceEditView()
         {
             InitializeComponent();
         }
 
+        VoiceEditViewModel ViewModel => (VoiceEditViewModel)DataContext;
 
+        private void Addbtn_Click(object sender, RoutedEventArgs e) => ViewModel.AddbtnClick(sender, e);
 
-
-
-
+        private void Stop_Click(object sender, RoutedEventArgs e) => ViewModel.StopPlay();
     }
 }
