@@ -818,6 +818,7 @@ namespace PelneRia.ViewModels
                 }
                 // The copy gets its own list of cloned steps instead of the source's list.
                 var newItem = new ObservableCollection<SentenceParam>(SentenceCol[nCurrentSelectIndex].SentenceData.Select(x => (SentenceParam)x.Clone()));
+                newItem.CollectionChanged += SentenceParamSub_CollectionChanged;
                 var refItem = SentenceCol[nCurrentSelectIndex];
                 var trans = TransExpV2<Sentence, Sentence>.Trans(refItem);
                 trans.SentenceData = newItem;
