@@ -1,6 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Linq;
 using PelneRia.Models;
 using PelneRia.Services;
@@ -9,6 +11,22 @@ using Xunit;
 
 namespace PelneRia.Tests
 {
+    public class DisclaimerTests
+    {
+        [Fact]
+        public void LicenceTextFollowsTheUiLanguage()
+        {
+            string[] licences = ProgramFolder.Run(() => new[] { "en-US", "zh-CN", "zh-TW" }.Select(name =>
+            {
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(name);
+                return new DisclaimerViewModel().StrLicense;
+            }).ToArray());
+            Assert.Contains("without warranty", licences[0]);
+            Assert.Contains("担保", licences[1]);
+            Assert.Contains("擔保", licences[2]);
+        }
+    }
+
     public class GetVoiceInfoTests
     {
         [Fact]

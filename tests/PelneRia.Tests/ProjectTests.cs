@@ -11,8 +11,8 @@ namespace PelneRia.Tests
 {
     /// <summary>
     /// The new-project dialog's confirmation and the MCU information, on the Sources\Env.ini
-    /// shipped beside PelneRia.exe (read here as InitMCUInfo reads it: under Mono the tests can't
-    /// give it the program's own start folder).
+    /// shipped beside PelneRia.exe (its lists read here as InitMCUInfo reads them: under Mono the
+    /// tests can't give it the program's own start folder).
     /// </summary>
     public class NewProjectTests
     {
@@ -45,26 +45,26 @@ namespace PelneRia.Tests
         [Fact]
         public void ConfirmedDialogFillsTheMcuInformationAndMakesTheFolders()
         {
-            using (TestFolder folder = new TestFolder())
+            string[] result = ProgramFolder.Run(() =>
             {
-                GlobalData._MCUInfo = new SelectMCUInfo();
-                NewProjectViewModel dialog = Dialog(folder.Path, 1, "SPI_Flash_Option", 1);
-                dialog.IsCheckSBCEncode = true;
-                dialog.ColseView(1);
-
-                Assert.True(dialog.DialogResult);
-                SelectMCUInfo info = GlobalData._MCUInfo;
-                Assert.Equal(Mcus[1], info.MCUName);
-                Assert.Equal("MDK", info.ProjectType);
-                Assert.Equal("Effect", info.Format);
-                Assert.Equal("PWM_Single", info.SoundOutput);
-                Assert.False(info.FlashType);
-                Assert.True(info.SBCEncode);
-                Assert.Equal(Env.IniReadvalue("General", "ProjectVersion"), info.Version);
-                Assert.Equal(Path.Combine(folder.Path, "example" + Mcus[1]), GlobalData._ProjectPath);
-                Assert.True(Directory.Exists(Path.Combine(GlobalData._ProjectPath, "Sound", "Temp", "Voice")));
-                Assert.True(Directory.Exists(Path.Combine(GlobalData._ProjectPath, "Sound", "Voice")));
-            }
+                using (TestFolder folder = new TestFolder())
+                {
+                    GlobalData._MCUInfo = new SelectMCUInfo();
+                    NewProjectViewModel dialog = Dialog(folder.Path, 1, "SPI_Flash_Option", 1);
+                    dialog.IsCheckSBCEncode = true;
+                    dialog.ColseView(1);
+                    SelectMCUInfo info = GlobalData._MCUInfo;
+                    return new[]
+                    {
+                        dialog.DialogResult.ToString(), info.MCUName, info.ProjectType, info.Format, info.SoundOutput,
+                        info.FlashType.ToString(), info.SBCEncode.ToString(), info.Version,
+                        (GlobalData._ProjectPath == Path.Combine(folder.Path, "example" + Mcus[1])).ToString(),
+                        Directory.Exists(Path.Combine(GlobalData._ProjectPath, "Sound", "Temp", "Voice")).ToString(),
+                        Directory.Exists(Path.Combine(GlobalData._ProjectPath, "Sound", "Voice")).ToString(),
+                    };
+                }
+            });
+            Assert.Equal(new[] { "True", Mcus[1], "MDK", "Effect", "PWM_Single", "False", "True", Env.IniReadvalue("General", "ProjectVersion"), "True", "True", "True" }, result);
         }
 
         [Fact]

@@ -52,6 +52,35 @@ namespace PelneRia.Tests
         }
     }
 
+    public static class ProgramFolder
+    {
+        /// <summary>
+        /// Runs code in an AppDomain based on this output folder the way PelneRia.exe's own is:
+        /// its base directory ends in a separator, as the code's BaseDirectory + "Sources\\..."
+        /// expects (the test runner's domain has none). The code captures nothing, and its result
+        /// crosses back.
+        /// </summary>
+        public static T Run<T>(Func<T> code)
+        {
+            AppDomain domain = AppDomain.CreateDomain("PelneRia", null, new AppDomainSetup() { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/" });
+            try
+            {
+                domain.SetData("code", code);
+                domain.DoCallBack(RunInDomain<T>);
+                return (T)domain.GetData("result");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void RunInDomain<T>()
+        {
+            AppDomain.CurrentDomain.SetData("result", ((Func<T>)AppDomain.CurrentDomain.GetData("code"))());
+        }
+    }
+
     public static class Wav
     {
         /// <summary>
