@@ -26,7 +26,7 @@ namespace PelneRia.ViewModels
             _windowManager = windowManager;
             _event = IoC.Get<IEventAggregator>();
             _event.Subscribe(this);
-            MyWindowInfo = new WindowInfo() { Title = "PelneRia" };
+            MyWindowInfo = new WindowInfo() { Title = "PelneRia", EditEnum = EmunEdit.NOT };
             MyBusyControl = new BusyControl();
             // The voice editor subscribes first, so its Save and Open handlers run before the
             // sentence editor's.
@@ -185,6 +185,7 @@ namespace PelneRia.ViewModels
             MyWindowInfo.Title = "PelneRia - " + GlobalData._HvwPath;
             MyWindowInfo.LeftStatusBarText = GlobalData._ProjectPath;
             MyWindowInfo.RightStatusBarText = GlobalData._MCUInfo.MCUName + "  " + GlobalData._MCUInfo.Format;
+            MyWindowInfo.EditEnum = EmunEdit.Voice;
         }
     }
 }
