@@ -955,7 +955,7 @@ namespace PelneRia.ViewModels
                 string sTemp = correctDesPath.Substring(0, correctDesPath.LastIndexOf("\\"));
 
                 // Above the range the clip is resampled down to max, mono, mode 1. Below it the
-                // clip goes up to min, 2 channels, mode 8. The tool writes into the folder of
+                // clip goes up to min, mono, mode 8. The tool writes into the folder of
                 // correctDesPath.
                 UInt64 unTargetsampleRate = unMax;
                 int nBitDepth = 16;
@@ -965,7 +965,6 @@ namespace PelneRia.ViewModels
                 if (vWave.dwsamplespersec < unMin)
                 {
                     unTargetsampleRate = unMin;
-                    nchannels = 2;
                     unResamplingMode = 8;
                 }
 
