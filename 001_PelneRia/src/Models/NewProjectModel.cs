@@ -249,11 +249,10 @@ namespace PelneRia.Models
                             }
 
                             //Project Exist
-                            fullPath = string.Format("{0}{1}", ProjectPath, ProjectName);
+                            fullPath = Path.Combine(ProjectPath, ProjectName);
 
-                            // The folder path is plain concatenation, so ProjectPath must already
-                            // end in a separator. For example, C:\Work\ plus Demo gives
-                            // C:\Work\Demo.
+                            // The folder that ColseView will create: C:\Work or C:\Work\ plus Demo
+                            // gives C:\Work\Demo.
                             if (Directory.Exists(fullPath))
                             {
                                 IsError = true;
