@@ -2,7 +2,9 @@ using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Linq;
 using PelneRia.Models;
 using PelneRia.Services;
@@ -34,8 +36,9 @@ namespace PelneRia.Tests
         {
             using (TestFolder folder = new TestFolder())
             {
-                // One second at 8 kHz, 16-bit mono, with a 10-byte LIST chunk between fmt and data.
-                Wav.Write(folder.File("in.wav"), 8000, 1, new short[8000], new byte[10]);
+                // One second at 8 kHz, 16-bit mono, with a 9-byte LIST chunk and its pad byte
+                // between fmt and data.
+                Wav.Write(folder.File("in.wav"), 8000, 1, new short[8000], new byte[9]);
                 WavInfo info = new GetVoiceInfo().GetWavInfo(folder.File("in.wav"));
                 Assert.Equal("data", info.datachunkid);
                 Assert.Equal(16000, info.datasize);
@@ -44,6 +47,24 @@ namespace PelneRia.Tests
                 Assert.Equal(1, info.wchannels);
                 Assert.Equal(1.0, info.duration, 6);
                 Assert.Equal(1, new GetVoiceInfo().GetVoiceDuration(folder.File("in.wav")));
+            }
+        }
+
+        [Fact]
+        public void ScanForDataEndsWithoutADataChunk()
+        {
+            using (TestFolder folder = new TestFolder())
+            {
+                // The data id, after a LIST chunk, spelled "DATA"; the one sample is a 'd' among the
+                // last seven bytes.
+                Wav.Write(folder.File("in.wav"), 8000, 1, new short[] { (short)'d' }, new byte[2]);
+                byte[] bytes = File.ReadAllBytes(folder.File("in.wav"));
+                Encoding.ASCII.GetBytes("DATA").CopyTo(bytes, 46);
+                File.WriteAllBytes(folder.File("in.wav"), bytes);
+                Task<WavInfo> scan = Task.Run(() => new GetVoiceInfo().GetWavInfo0(folder.File("in.wav")));
+                Assert.True(scan.Wait(10000));
+                Assert.Equal(0, scan.Result.datasize);
+                Assert.Equal(0, scan.Result.duration);
             }
         }
     }

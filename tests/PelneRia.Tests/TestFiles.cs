@@ -85,13 +85,13 @@ namespace PelneRia.Tests
     {
         /// <summary>
         /// Writes a 16-bit PCM WAV; samples are interleaved by channel. A non-null extraChunk is
-        /// written as a "LIST" chunk between fmt and data.
+        /// written as a "LIST" chunk between fmt and data, with RIFF's pad byte when it is odd.
         /// </summary>
         public static void Write(string path, int sampleRate, int channels, short[] samples, byte[] extraChunk = null)
         {
             using (BinaryWriter w = new BinaryWriter(System.IO.File.Create(path)))
             {
-                int extra = extraChunk == null ? 0 : 8 + extraChunk.Length;
+                int extra = extraChunk == null ? 0 : 8 + extraChunk.Length + extraChunk.Length % 2;
                 w.Write(Encoding.ASCII.GetBytes("RIFF"));
                 w.Write(36 + extra + samples.Length * 2);
                 w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
@@ -107,6 +107,10 @@ namespace PelneRia.Tests
                     w.Write(Encoding.ASCII.GetBytes("LIST"));
                     w.Write(extraChunk.Length);
                     w.Write(extraChunk);
+                    if (extraChunk.Length % 2 == 1)
+                    {
+                        w.Write((byte)0);
+                    }
                 }
                 w.Write(Encoding.ASCII.GetBytes("data"));
                 w.Write(samples.Length * 2);

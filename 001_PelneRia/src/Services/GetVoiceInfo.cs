@@ -93,7 +93,7 @@ namespace PelneRia.Services
                                         objfilestream.Seek(-1, SeekOrigin.Current);//back to position of chunkid 1st byte.
                                         // Reads the id and its 4-byte size. On a match the stream
                                         // sits right after them, which is where samples begin.
-                                        objfilestream.Read(btheaderchunk, 0, 8);
+                                        int nreadsize = objfilestream.Read(btheaderchunk, 0, 8);
                                         tempWavInfo.datachunkid = System.Text.Encoding.Default.GetString(btheaderchunk, 0, 4);
                                         if (tempWavInfo.datachunkid.Equals("data"))
                                         {
@@ -103,10 +103,11 @@ namespace PelneRia.Services
                                         }
                                         else
                                         {
-                                            // -7 undoes the 8-byte read except one byte, so the
-                                            // next ReadByte is the byte after this 'd'. An overlap
-                                            // such as "ddata" is still found.
-                                            objfilestream.Seek(-7, SeekOrigin.Current);//back to one byte after chunkid byte 1st, scan chunk byte by byte.
+                                            // Undoes the read except one byte, so the next ReadByte
+                                            // is the byte after this 'd', also when the file ends
+                                            // within the 8 bytes. An overlap such as "ddata" is
+                                            // still found.
+                                            objfilestream.Seek(1 - nreadsize, SeekOrigin.Current);//back to one byte after chunkid byte 1st, scan chunk byte by byte.
                                         }
                                     }
                                 }
@@ -127,9 +128,9 @@ namespace PelneRia.Services
                         }
 
                         tempWavInfo.duration = 0;
-                        // Counts every byte after 44 as sample data. Example: a 176,444-byte file
-                        // at 44,100 Hz, 16-bit stereo gives 176,400 × 8 / 1,411,200 = 1.0 s.
-                        tempWavInfo.duration = (double)(fileinfo.Length - 44) * 8 / (double)(tempWavInfo.dwsamplespersec * tempWavInfo.wbitspersample * tempWavInfo.wchannels);
+                        // Counts the data chunk's bytes. Example: 176,400 data bytes at 44,100 Hz,
+                        // 16-bit stereo give 176,400 × 8 / 1,411,200 = 1.0 s.
+                        tempWavInfo.duration = (double)tempWavInfo.datasize * 8 / (double)(tempWavInfo.dwsamplespersec * tempWavInfo.wbitspersample * tempWavInfo.wchannels);
                     }
                 }
             }
@@ -240,11 +241,12 @@ namespace PelneRia.Services
                             if (bIsSkip == true)
                             {
                                 long streamLength = objfilestream.Length - objfilestream.Position;
-                                // A zero size, or one reaching past the end of the file, ends the
-                                // walk instead of looping or seeking beyond the file.
-                                if (chunksize > 0 && streamLength >= chunksize)
+                                // A negative size, or one reaching past the end of the file, ends
+                                // the walk instead of seeking beyond the file. An odd size is
+                                // followed by RIFF's pad byte, which is skipped too.
+                                if (chunksize >= 0 && streamLength >= chunksize)
                                 {
-                                    objfilestream.Seek(chunksize, SeekOrigin.Current);
+                                    objfilestream.Seek(chunksize + (chunksize & 1), SeekOrigin.Current);
                                 }
                                 else
                                 {

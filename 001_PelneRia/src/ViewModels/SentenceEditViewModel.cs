@@ -14,6 +14,7 @@ using Caliburn.Micro;
 using PelneRia.Models;
 using PelneRia.Services;
 using System.Threading;
+using System.Threading.Tasks;
 using System.IO;
 
 namespace PelneRia.ViewModels
@@ -207,7 +208,8 @@ namespace PelneRia.ViewModels
                 iniSetting.IniWritevalue(sSentenceitem, sHeadItem + "Action_Number", nActionCount.ToString());
                 if (nActionCount == 0)
                 {   
-                    //if only have one action,it is no need action index                                     
+                    // A sentence without steps gets only the 0 terminator that its offset counts.
+                    nSentenceContent.Add(0);
                     nIndex++;
                 }
                 else
@@ -386,10 +388,11 @@ namespace PelneRia.ViewModels
                         string sAction = iniSetting.IniReadvalue(sSentenceitem, string.Format("{0}Action_{1}", keyItem, j));
                         string[] sArray = sAction.Split(',');
                         // An action that does not split into exactly two parts is dropped, so a
-                        // voice name containing a comma is not restored.
+                        // voice name containing a comma is not restored. Order is the step's
+                        // 1-based place among the steps kept.
                         if(sArray.Count() == 2)
                         {
-                        SentenceParam sentenceparam_item = new SentenceParam() { ShowAddbtn = true, AddbtnLabel = "-", ShowControl = true, Order = j, VoiceCol = CopyVoiceCol(), MuteTime = 500 };
+                        SentenceParam sentenceparam_item = new SentenceParam() { ShowAddbtn = true, AddbtnLabel = "-", ShowControl = true, Order = SentenceParam_col.Count, VoiceCol = CopyVoiceCol(), MuteTime = 500 };
                         // Only "Mute" is checked. Any other first part, including "Play_Voice", is
                         // read as a voice step.
                         if (sArray[0] == "Mute")
@@ -407,12 +410,15 @@ namespace PelneRia.ViewModels
                              sentenceparam_item.ActionSelectIndex = 0;
                              // The voice is matched by name in the current voice list, so its
                              // index follows that list's present order rather than the saved one.
+                             // A voice no longer in the list drops the step.
                              sentenceparam_item.VoiceSelectIndex = sentenceparam_item.VoiceCol.IndexOf(sArray[1]);
+                             if (sentenceparam_item.VoiceSelectIndex < 0)
+                                 continue;
                              nLength += Convert.ToDouble(GlobalData._VoiceLengthCol[sentenceparam_item.VoiceSelectIndex]);
                         }
                        
-                        // Inserting at j-1 keeps the "+" row, which was added first, at the end.
-                        SentenceParam_col.Insert(j - 1, sentenceparam_item);
+                        // Inserting before the "+" row, which was added first, keeps it at the end.
+                        SentenceParam_col.Insert(SentenceParam_col.Count - 1, sentenceparam_item);
                      }
                 }
                 }
@@ -512,7 +518,8 @@ namespace PelneRia.ViewModels
                             {
                                 int nVoiceSelectIndex=0;
                                 // Steps after the removed voice move down by one, and a step that
-                                // used the removed voice keeps its index. Mute steps are adjusted
+                                // used the removed voice keeps its index, or takes the new last
+                                // voice when the last one was removed. Mute steps are adjusted
                                 // too, since the check looks only at the index.
                                 if (item2.VoiceSelectIndex > nRemoveIndex)
                                 {
@@ -520,7 +527,7 @@ namespace PelneRia.ViewModels
                                 }
                                 else
                                 {
-                                    nVoiceSelectIndex = item2.VoiceSelectIndex;
+                                    nVoiceSelectIndex = Math.Min(item2.VoiceSelectIndex, copyData.Count - 1);
                                 }
                                 // The new list is assigned before the index, so the index refers
                                 // to the list without the removed voice. Every step shares the one
@@ -765,8 +772,8 @@ namespace PelneRia.ViewModels
                 // A new sentence starts with one play step on voice 0, followed by the "+" row.
                 sentenceParam_col.Add(new SentenceParam() { ShowAddbtn = true, ShowControl = true, ControlStyle = EmunControl.Combo, AddbtnLabel = "-", Order = 1, ActionSelectIndex = 0, MuteTime = 500, VoiceCol = CopyVoiceCol(), VoiceSelectIndex = 0 });
                 sentenceParam_col.Add(new SentenceParam() { ShowAddbtn = true, AddbtnLabel = "+", ShowControl = false, ControlStyle = EmunControl.Edit });
-                // Reads _VoiceLengthCol[0] unconditionally, so at least one voice must be loaded.
-                Sentence sentence_item = new Sentence() { ShowAddbtn = true, bEnableEdit = false, ShowControl = true, AddbtnLabel = "-", Order = nLastOrder, SentenceName = "Sentence" + nSentenceSubTitle.ToString(), SentenceData = sentenceParam_col , SentenceLength=Convert.ToDouble(GlobalData._VoiceLengthCol[0]).ToString("0.000")};
+                // The length is voice 0's, or 0 while no voice is loaded.
+                Sentence sentence_item = new Sentence() { ShowAddbtn = true, bEnableEdit = false, ShowControl = true, AddbtnLabel = "-", Order = nLastOrder, SentenceName = "Sentence" + nSentenceSubTitle.ToString(), SentenceData = sentenceParam_col , SentenceLength=(GlobalData._VoiceLengthCol.Count > 0 ? Convert.ToDouble(GlobalData._VoiceLengthCol[0]) : 0).ToString("0.000")};
                 if (_SentenceAction == BtnAction.Insert)
                 {
                     int nOrder = Convert.ToInt32(tag);
@@ -954,16 +961,26 @@ namespace PelneRia.ViewModels
             {
                 if (CurrentSentenceParamCol[_nIndex].ControlStyle == EmunControl.Spin)
                 {
-                    // A mute step blocks the calling thread for MuteTime milliseconds, then
-                    // continues directly with the next step.
-                    Thread.Sleep(CurrentSentenceParamCol[_nIndex].MuteTime);
-                    _nIndex++;
-                    Play_Sentence();
+                    // A mute step waits MuteTime milliseconds without blocking the window, then
+                    // continues with the next step unless playback was stopped or restarted.
+                    int nMuteIndex = _nIndex;
+                    Task.Delay(CurrentSentenceParamCol[_nIndex].MuteTime).ContinueWith(t =>
+                    {
+                        if (_nIndex == nMuteIndex && SentenceCol.Any(p => p.Play))
+                        {
+                            _nIndex++;
+                            Play_Sentence();
+                        }
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
                     return;
                 }
             }
             {
-                 if (CurrentSentenceParamCol[_nIndex].ControlStyle == EmunControl.Combo)
+                 // A step without a voice, as in a sentence added before any voice was loaded,
+                 // plays nothing.
+                 if (CurrentSentenceParamCol[_nIndex].ControlStyle == EmunControl.Combo &&
+                     CurrentSentenceParamCol[_nIndex].VoiceSelectIndex >= 0 &&
+                     CurrentSentenceParamCol[_nIndex].VoiceCol.Count > CurrentSentenceParamCol[_nIndex].VoiceSelectIndex)
                  {
                      string fileName = CurrentSentenceParamCol[_nIndex].VoiceCol[CurrentSentenceParamCol[_nIndex].VoiceSelectIndex];
                      if (fileName.ToLower().EndsWith(".mp3"))
@@ -1099,7 +1116,7 @@ namespace PelneRia.ViewModels
                 }
             }
 
-            // The length is recomputed for the sentence at SentenceSelectIndex.
+            // The length is recomputed for the displayed sentence.
             CalculateSentenceLenth();
             GlobalData._bSaveProject = false;
         }
@@ -1157,19 +1174,21 @@ namespace PelneRia.ViewModels
         }
 
         /// <summary>
-        /// Sums seconds over the selected sentence: mutes count as MuteTime/1000, voices come from
+        /// Sums seconds over the displayed sentence, which stays the previous one while the "+" row
+        /// is selected: mutes count as MuteTime/1000, voices come from
         /// _VoiceLengthCol. Example: a 500 ms mute and a 1.2 s voice give "1.700". Play steps
         /// without a valid voice index add nothing.
         /// </summary>
         void CalculateSentenceLenth()
         {
-            if (SentenceSelectIndex == -1)
+            Sentence sentence = SentenceCol.FirstOrDefault(p => p.SentenceData != null && p.SentenceData == CurrentSentenceParamCol);
+            if (sentence == null)
             {
                 return;
             }
 
             double nLength = 0;
-            foreach (SentenceParam item in SentenceCol[SentenceSelectIndex].SentenceData)
+            foreach (SentenceParam item in sentence.SentenceData)
             {
                 if (item.ControlStyle == EmunControl.Spin)
                 {
@@ -1182,7 +1201,7 @@ namespace PelneRia.ViewModels
                     nLength += Convert.ToDouble(GlobalData._VoiceLengthCol[item.VoiceSelectIndex]);
                 }
             }
-            SentenceCol[SentenceSelectIndex].SentenceLength = nLength.ToString("0.000");
+            sentence.SentenceLength = nLength.ToString("0.000");
         }
         /// <summary>
         /// Play is reset only when exactly one row is marked as playing. That row's handler then

@@ -174,7 +174,7 @@ namespace PelneRia.ViewModels
                 Action EmptyDelegate = delegate()
                 {
                     // 减去旧数据
-                    GlobalData._MCUInfo.AlreadyUseRomSize -= item.EncodeSize;
+                    lock (GlobalData._MCUInfo) GlobalData._MCUInfo.AlreadyUseRomSize -= item.EncodeSize;
 
                     string FileName = item.FielName;
                     if (FileName.ToLower().EndsWith(".mp3"))
@@ -184,15 +184,25 @@ namespace PelneRia.ViewModels
 
                     string waveFullPath = GlobalData._ProjectPath + "\\Sound\\Temp\\Voice\\" + FileName;
 
-                    if ("SBC" == sEncodeFormat)
+                    try
                     {
-                        // DoEncode_SBC accepts only bandwidth 10, 12 or 14 and a bit rate of 8000
-                        // to 48000 in steps of 800. Anything else returns 0.
-                        Size = DoEncode_SBC(waveFullPath, item.GetBandwidth(), item.GetCompress() * 50);
+                        if ("SBC" == sEncodeFormat)
+                        {
+                            // DoEncode_SBC accepts only bandwidth 10, 12 or 14 and a bit rate of
+                            // 8000 to 48000 in steps of 800. Anything else returns 0.
+                            Size = DoEncode_SBC(waveFullPath, item.GetBandwidth(), item.GetCompress() * 50);
+                        }
+                        else
+                        {
+                            Size = DoEncode_Effect(waveFullPath, sEncodeFormat);
+                        }
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        Size = DoEncode_Effect(waveFullPath, sEncodeFormat);
+                        // A step that throws leaves the old encode, whose size is counted again,
+                        // and the row is unlocked below.
+                        Size = item.EncodeSize / 2;
+                        MessageBox.Show(ex.Message);
                     }
                     item.CanChangeEncode = true;
 
@@ -200,7 +210,7 @@ namespace PelneRia.ViewModels
                     item.EncodeSize = Size * 2;    //unit : byte
 
                     // 添加新数据
-                    GlobalData._MCUInfo.AlreadyUseRomSize +=item.EncodeSize;
+                    lock (GlobalData._MCUInfo) GlobalData._MCUInfo.AlreadyUseRomSize +=item.EncodeSize;
 
 
                     SetProgress();
@@ -743,9 +753,9 @@ namespace PelneRia.ViewModels
 
                     string fullPath = message.sMessage;
 
-                    // Cuts the name at its first dot to get the base name whose files are deleted
+                    // Cuts the name at its last dot to get the base name whose files are deleted
                     // from Temp\Voice.
-                    int strpos = fullPath.IndexOf(".");
+                    int strpos = fullPath.LastIndexOf(".");
                     fullPath = fullPath.Substring(0, strpos);
 
                     Mouse.OverrideCursor = Cursors.Wait;
@@ -759,7 +769,7 @@ namespace PelneRia.ViewModels
                     int order = temp.Order;
                     
                     //try to reduce EncodeSize
-                    GlobalData._MCUInfo.AlreadyUseRomSize -= MyVoiceEdit[order-1].EncodeSize;
+                    lock (GlobalData._MCUInfo) GlobalData._MCUInfo.AlreadyUseRomSize -= MyVoiceEdit[order-1].EncodeSize;
 
                     MyVoiceEdit.RemoveAt(order - 1);
 
@@ -853,6 +863,14 @@ namespace PelneRia.ViewModels
 
                     m_MainWindow.BusyControl(false, "", "");
                 });
+
+                // A file that can't be copied or preprocessed ends the import: the busy indicator
+                // is cleared and the error shown.
+                MyT.ContinueWith(t =>
+                {
+                    IoC.Get<MainViewModel>().BusyControl(false, "", "");
+                    MessageBox.Show(t.Exception.InnerException.Message);
+                }, TaskContinuationOptions.OnlyOnFaulted);
 
                 MyT.Start();
 
@@ -1257,6 +1275,8 @@ namespace PelneRia.ViewModels
                     }
                     catch (AggregateException e)
                     {
+                        // The task may have failed before it named the clip.
+                        vWave.WaveName = Additem.Substring(Additem.LastIndexOf("\\") + 1);
                         EncodErrStr += ("\nEncode error for " + vWave.WaveName + " : " + e.Message);
                         EncodErrStr += "\t Sample rate: " + vWave.dwsamplespersec + "Hz";
                     }
@@ -1293,7 +1313,7 @@ namespace PelneRia.ViewModels
                     {
                         //增加一个属性节点到MyVoiceEdit
                         //编码成功,添加到列表   
-                        GlobalData._MCUInfo.AlreadyUseRomSize += Size * 2;
+                        lock (GlobalData._MCUInfo) GlobalData._MCUInfo.AlreadyUseRomSize += Size * 2;
 
 
                         ObservableCollection<string> t = new ObservableCollection<string>();
@@ -1662,6 +1682,7 @@ namespace PelneRia.ViewModels
         /// Encodes a WAV to SBC through a PCM intermediate. Returns the .bin size in 16-bit words,
         /// or 0 if an argument is out of range or any step fails.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private static int DoEncode_SBC(string stWavePath, int nBandwidth, int nBitRate)
         {
             int size = 0;//存储结果大小
@@ -1683,7 +1704,8 @@ namespace PelneRia.ViewModels
                     string fileFolderPath = stWavePath.Substring(0, stWavePath.LastIndexOf("\\") + 1);
 
                     // encode.exe runs on the fixed names temp.pcm and temp.bin in the clip's
-                    // folder. Its result is then renamed to <name>.bin.
+                    // folder, so encodes run one at a time (the method is synchronized). Its
+                    // result is then renamed to <name>.bin.
                     string tempFile = fileFolderPath + "temp.pcm";
 
                     string encodetempFile = fileFolderPath + "temp.bin";
