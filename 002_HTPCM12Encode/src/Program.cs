@@ -54,7 +54,8 @@ namespace HT_PCM12_Encode
           if (filehead.ChunkID == 0x46464952 && filehead.Format == 0x45564157)
           {
               // Walks the chunks until both fmt and data have been seen. Each step skips the
-              // 8-byte chunk header plus the declared chunk length.
+              // 8-byte chunk header plus the declared chunk length, and RIFF's pad byte after an
+              // odd length.
               while (fmtoffset ==0 || dataoffset == 0)
               {
                   tmp = (uint)infile[count] | (uint)infile[count + 1] << 8 | (uint)infile[count + 2] << 16 | (uint)infile[count + 3] << 24; 
@@ -74,7 +75,7 @@ namespace HT_PCM12_Encode
                       filehead.DataSize = tmp_len;
                   }
 
-                  count = count + tmp_len + 8;
+                  count = count + tmp_len + (tmp_len & 1) + 8;
                   // This stops the walk once the offset passes the size declared in the RIFF
                   // header.
                   if (count >= filehead.ChunkSize + 7) //7 because end is 00 in wav file

@@ -31,6 +31,10 @@ namespace PelneRia.Tests
                 string output = folder.Run("HT_PCM12_Encode.exe", "in.wav");
                 Assert.Contains("Output file : in_pcm12.cod", output);
                 AssertCod(File.ReadAllBytes(folder.File("in_pcm12.cod")), 16000);
+                // An odd chunk before data is followed by a pad byte.
+                Wav.Write(folder.File("list.wav"), 16000, 1, Left, new byte[9]);
+                folder.Run("HT_PCM12_Encode.exe", "list.wav");
+                AssertCod(File.ReadAllBytes(folder.File("list_pcm12.cod")), 16000);
             }
         }
 
