@@ -216,6 +216,9 @@ namespace MP3ADPCM2WAV
                             {
                                 WaveFileWriter.CreateWaveFile(wav_FilePath, waveStream32);
                             }
+                            // The reader on temp.wav is not the using block's, so it is closed here.
+                            if (tempFile == 1)
+                                waveStream32.Dispose();
                         }
 
                         //Shrink fmt chunk to 16 bytes
