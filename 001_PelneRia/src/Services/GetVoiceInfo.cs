@@ -27,8 +27,6 @@ namespace PelneRia.Services
         {
             WavInfo tempWavInfo = new WavInfo();
 
-            FileInfo fileinfo = new FileInfo(fileName);
-
             using (System.IO.FileStream objfilestream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
             {
                 //WAVE file include at least 44 byte file header
