@@ -47,7 +47,6 @@ namespace PelneRia.Services
                         chunkid == "fmt ")
                     {
                         tempWavInfo.groupid = groupid;
-                        int nriffsizeout = System.BitConverter.ToInt32(btheaderchunk, 4);
                         tempWavInfo.filesize = System.BitConverter.ToInt32(btheaderchunk, 4);
                         tempWavInfo.rifftype = rifftype;
                         tempWavInfo.chunkid = chunkid;
@@ -125,7 +124,6 @@ namespace PelneRia.Services
                             }
                         }
 
-                        tempWavInfo.duration = 0;
                         // Counts the data chunk's bytes. Example: 176,400 data bytes at 44,100 Hz,
                         // 16-bit stereo give 176,400 × 8 / 1,411,200 = 1.0 s.
                         tempWavInfo.duration = (double)tempWavInfo.datasize * 8 / (double)(tempWavInfo.dwsamplespersec * tempWavInfo.wbitspersample * tempWavInfo.wchannels);
@@ -149,8 +147,6 @@ namespace PelneRia.Services
         public WavInfo GetWavInfo(string fileName)
         {
             WavInfo tempWavInfo = new WavInfo();
-
-            FileInfo fileinfo = new FileInfo(fileName);
 
             using (System.IO.FileStream objfilestream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
             {
@@ -253,7 +249,6 @@ namespace PelneRia.Services
                             }
                         }
 
-                        tempWavInfo.duration = 0;
                         // Bits per second, e.g. 44,100 × 16 × 2 = 1,411,200, so 176,400 data bytes
                         // last 1.0 s. With no fmt chunk this is 0 and the double division gives
                         // infinity or NaN.
@@ -275,9 +270,7 @@ namespace PelneRia.Services
         /// </summary>
         public int GetVoiceDuration(string fileName)
         {
-            int voicedura = 0;
-            voicedura = (int)this.GetWavInfo(fileName).duration;
-            return voicedura;
+            return (int)this.GetWavInfo(fileName).duration;
         }
     }
 }
