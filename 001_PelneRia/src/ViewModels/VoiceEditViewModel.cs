@@ -171,7 +171,7 @@ namespace PelneRia.ViewModels
                 // The re-encode runs off the UI thread. The old size is taken off the flash usage
                 // and the new one added, so AlreadyUseRomSize stays in step with the rows'
                 // EncodeSize.
-                Action EmptyDelegate = delegate()
+                Action ReEncode = delegate()
                 {
                     // 减去旧数据
                     lock (GlobalData._MCUInfo) GlobalData._MCUInfo.AlreadyUseRomSize -= item.EncodeSize;
@@ -217,7 +217,7 @@ namespace PelneRia.ViewModels
 
                 };
 
-                Task MyT = new Task(EmptyDelegate);
+                Task MyT = new Task(ReEncode);
                 MyT.Start();
 
                 // The SBC tip appears only when the format itself changed and more than one format
@@ -250,9 +250,7 @@ namespace PelneRia.ViewModels
             // words. Example: 2 voices give 1 + 2*6 = 13.
             int len = VoiceNumber * 6 + 1;
 
-            long addr = 0;
-
-            addr = len;
+            long addr = len;
 
             // With FlashType set, addresses and sizes are counted in 16-bit words. Otherwise they
             // are doubled to bytes. Example: a 1000-byte clip at word 13 is stored as 13/500 or as
@@ -320,7 +318,7 @@ namespace PelneRia.ViewModels
                 // scaled by nRate.
                 UInt32 size = (UInt32)(item.EncodeSize / 2);
 
-                UInt32 sizetmp = (uint)size * (uint)nRate;
+                UInt32 sizetmp = size * (uint)nRate;
 
                 voice_list.Add(sizetmp & 0x0000FFFF);
                 voice_list.Add((sizetmp >> 16) & 0x0000FFFF);
@@ -476,11 +474,9 @@ namespace PelneRia.ViewModels
             int len = VoiceNumber * 6 + 1;
 
             int nIndex = 1;
-            long addr = 0;
+            long addr = len;
             long startaddr = 0;
             long lastsize = 0;
-
-            addr = len;
 
             //update every data
 
@@ -505,10 +501,10 @@ namespace PelneRia.ViewModels
                 // Keys are named Voice<n>_<field>, with n counting from 1 in list order.
                 string cell = string.Format("{0}{1}", SectionName, nIndex);
 
-                string[] arr1 = { "_Name", "_Format", "_Channel", "_SampleRate", "_Length", "_Compress_Index", "_BandWidth_Index", "_Original_Size", "_Encode_Size", "_Start_Address" };
+                string[] keySuffixes = { "_Name", "_Format", "_Channel", "_SampleRate", "_Length", "_Compress_Index", "_BandWidth_Index", "_Original_Size", "_Encode_Size", "_Start_Address" };
 
                 // Sizes are stored in words (bytes / 2); Read multiplies them back by 2.
-                string[] arr2 = { item.FielName, item.ForamtOption[item.ForamtSelectIndex], item.nChannel.ToString(),
+                string[] values = { item.FielName, item.ForamtOption[item.ForamtSelectIndex], item.nChannel.ToString(),
 
                         item.SampleRate.ToString(), item.VoiceLength,
                         item.CompressSelectIndex.ToString(), item.BnadwidthSelectIndex.ToString(),
@@ -517,9 +513,9 @@ namespace PelneRia.ViewModels
                         startaddr.ToString()
                        };
 
-                for (int j = 0; j < arr1.Length; j++)
+                for (int j = 0; j < keySuffixes.Length; j++)
                 {
-                    inifile.IniWritevalue(SectionName, cell + arr1[j], arr2[j]);
+                    inifile.IniWritevalue(SectionName, cell + keySuffixes[j], values[j]);
                 }
 
                 nIndex++;
@@ -1221,29 +1217,29 @@ namespace PelneRia.ViewModels
 
                     var task = new Task(() =>
                     {
-                        string fulltion1 = Additem;
+                        string wavPath = Additem;
 
                         //convert 为Wav格式
                         if (Additem.ToUpper().EndsWith(".MP3"))
                         {
                             int unPos = Additem.LastIndexOf('.');
-                            fulltion1 = Additem.Substring(0, unPos) + ".wav";
+                            wavPath = Additem.Substring(0, unPos) + ".wav";
                         }
 
-                        if (File.Exists(fulltion1))
+                        if (File.Exists(wavPath))
                         {
-                            vWave = vGetInfo.GetWavInfo(fulltion1);
+                            vWave = vGetInfo.GetWavInfo(wavPath);
 
-                            string fulltion = GlobalData._ProjectPath + "\\Sound\\Temp\\Voice\\" + vWave.WaveName;
+                            string voicePath = GlobalData._ProjectPath + "\\Sound\\Temp\\Voice\\" + vWave.WaveName;
 
                             if (GlobalData._MCUInfo.Format.Equals("Effect"))
                             {
                                 encodeFormat = "ADPCM";
-                                Size = DoEncode_Effect(fulltion, encodeFormat);
+                                Size = DoEncode_Effect(voicePath, encodeFormat);
                             }
                             else
                             {
-                                Size = DoEncode_SBC(fulltion, 14,
+                                Size = DoEncode_SBC(voicePath, 14,
                                                     16000);
                             }
                         }
@@ -1505,14 +1501,14 @@ namespace PelneRia.ViewModels
         /// </summary>
         public void SetProgress()
         {
-            double used = (double)GlobalData._MCUInfo.AlreadyUseRomSize / 1024;
+            double used = GlobalData._MCUInfo.AlreadyUseRomSize / 1024;
 
             // Example: 1536 bytes is 1.5 K and shows as 2K.
-            used = Round1(used, 0);
+            used = RoundUp(used, 0);
 
 
             double persentF = used / GlobalData._MCUInfo.FlashRom * 100;
-            persentF = Round1(persentF, 0);
+            persentF = RoundUp(persentF, 0);
 
 
             string Content;
@@ -1538,10 +1534,10 @@ namespace PelneRia.ViewModels
         }
 
         /// <summary>
-        /// Rounds a positive value up to a multiple of 10^iPlaces, e.g. Round1(2.3, 0) = 3.
+        /// Rounds a positive value up to a multiple of 10^iPlaces, e.g. RoundUp(2.3, 0) = 3.
         /// Negative values are cut toward zero.
         /// </summary>
-        private double Round1(double r, int iPlaces)
+        private double RoundUp(double r, int iPlaces)
         {
             double pot = Math.Pow(10, iPlaces);
 
