@@ -215,7 +215,7 @@ namespace PelneRia.ViewModels
                 else
                 {
                     int nActionIndex = 1;
-                    foreach (SentenceParam item2 in item.SentenceData)
+                    foreach (SentenceParam step in item.SentenceData)
                     {
                         //生成sentence content 壓縮過
                         tempData = 0;
@@ -229,22 +229,22 @@ namespace PelneRia.ViewModels
                             break;
                         }
                         string sContent = "";
-                        switch (item2.ControlStyle)
+                        switch (step.ControlStyle)
                         {
                             case EmunControl.Combo:
-                                sContent = "Play_Voice," + item2.VoiceCol[item2.VoiceSelectIndex];
+                                sContent = "Play_Voice," + step.VoiceCol[step.VoiceSelectIndex];
                                 // Play steps set bit 15 and keep the voice index in the low 15
                                 // bits, so index 3 becomes 0x8003. Mute steps leave bit 15 clear,
                                 // so one word tells the two kinds apart.
                                 tempData |= 1 << 15;
-                                tempData |= item2.VoiceSelectIndex & 0x7FFF;
+                                tempData |= step.VoiceSelectIndex & 0x7FFF;
                                 break;
                             case EmunControl.Spin:
-                                sContent = "Mute," + item2.MuteTime.ToString();
+                                sContent = "Mute," + step.MuteTime.ToString();
                                 // Only the low 15 bits of the mute time are kept. 500 ms becomes
                                 // 0x01F4, while 40000 ms (0x9C40) would be stored as 0x1C40, which
                                 // is 7232 ms.
-                                tempData |= item2.MuteTime & 0x7FFF;
+                                tempData |= step.MuteTime & 0x7FFF;
                                 break;
                         }
                         nSentenceContent.Add(tempData);
@@ -464,7 +464,6 @@ namespace PelneRia.ViewModels
                 case "CheckVoice":{
                         //check data,no delete
                         //voice col's index is combobox index's root                        
-                        Func<SentenceParam, bool> predicate = null;
                         int nIndex = GlobalData._VoiceCol.IndexOf(message.sMessage);
                         int nFirstCount = 0;
                         foreach (Sentence item in SentenceCol)
@@ -475,15 +474,7 @@ namespace PelneRia.ViewModels
                             {
                                 break;
                             }
-                            ObservableCollection<SentenceParam> s = item.SentenceData;
-                            int value = nIndex;
-                            if (predicate == null)
-                            {
-                                // The predicate is built once and captures the index, so the same
-                                // one is reused for every sentence.
-                                predicate = p => p.ControlStyle == EmunControl.Combo && p.VoiceSelectIndex == value;
-                            }
-                            nFirstCount = s.Count(predicate);                            
+                            nFirstCount = item.SentenceData.Count(p => p.ControlStyle == EmunControl.Combo && p.VoiceSelectIndex == nIndex);
                             if (nFirstCount != 0)
                             {
                                 break;
@@ -514,26 +505,26 @@ namespace PelneRia.ViewModels
                             {
                                 break;
                             }
-                            foreach (SentenceParam item2 in item.SentenceData)
+                            foreach (SentenceParam step in item.SentenceData)
                             {
                                 int nVoiceSelectIndex=0;
                                 // Steps after the removed voice move down by one, and a step that
                                 // used the removed voice keeps its index, or takes the new last
                                 // voice when the last one was removed. Mute steps are adjusted
                                 // too, since the check looks only at the index.
-                                if (item2.VoiceSelectIndex > nRemoveIndex)
+                                if (step.VoiceSelectIndex > nRemoveIndex)
                                 {
-                                    nVoiceSelectIndex = item2.VoiceSelectIndex - 1;
+                                    nVoiceSelectIndex = step.VoiceSelectIndex - 1;
                                 }
                                 else
                                 {
-                                    nVoiceSelectIndex = Math.Min(item2.VoiceSelectIndex, copyData.Count - 1);
+                                    nVoiceSelectIndex = Math.Min(step.VoiceSelectIndex, copyData.Count - 1);
                                 }
                                 // The new list is assigned before the index, so the index refers
                                 // to the list without the removed voice. Every step shares the one
                                 // copy made above.
-                                item2.VoiceCol = copyData;
-                                item2.VoiceSelectIndex = nVoiceSelectIndex;
+                                step.VoiceCol = copyData;
+                                step.VoiceSelectIndex = nVoiceSelectIndex;
                             }
         
                         }
@@ -608,9 +599,9 @@ namespace PelneRia.ViewModels
                 {
                     break;
                 }
-                foreach (SentenceParam item2 in item.SentenceData)
+                foreach (SentenceParam step in item.SentenceData)
                 {
-                    item2.VoiceCol = copyData;
+                    step.VoiceCol = copyData;
                 }
             }
         }
@@ -808,7 +799,7 @@ namespace PelneRia.ViewModels
             {
                 //duplicate sentence copy                        
                 int nCurrentSelectIndex = Convert.ToInt32(tag) - 1;
-                string sPreviousName = ((Sentence)SentenceCol[nCurrentSelectIndex]).SentenceName;
+                string sPreviousName = SentenceCol[nCurrentSelectIndex].SentenceName;
                 string NewSentenceName = "";
                 int nCount = 0;
                 while (true)
