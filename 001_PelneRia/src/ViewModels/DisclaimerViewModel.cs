@@ -34,7 +34,7 @@ namespace PelneRia.ViewModels
                 default:
                     break;
             };
-            var strFileName = System.AppDomain.CurrentDomain.BaseDirectory + $"Sources\\License\\License({iEnc.ToString()}).txt";
+            var strFileName = System.AppDomain.CurrentDomain.BaseDirectory + $"Sources\\License\\License({iEnc}).txt";
             // A missing file leaves StrLicense empty.
             if (File.Exists(strFileName))
             {
@@ -60,7 +60,7 @@ namespace PelneRia.ViewModels
         /// </summary>
         public void TryClose(bool b)
         {
-            ((GetView() as Window) as Window).DialogResult = b;
+            (GetView() as Window).DialogResult = b;
         }
     }
 }

@@ -147,7 +147,7 @@ namespace PelneRia.ViewModels
             // MCUs are stored in numbered sections "1" to IC_Number. At least one is needed,
             // because the first entry is read right after the loop.
             int MCUNumber = Convert.ToInt32(MCUInfoFile.IniReadvalue("General", "IC_Number"));
-            for (int i = 0 + 1; i < MCUNumber + 1; ++i)
+            for (int i = 1; i < MCUNumber + 1; ++i)
             {
                 string MCUTemp = MCUInfoFile.IniReadvalue(i.ToString(), "IC");
                 MCUOption.Add(MCUTemp); //combox显示上去的值
@@ -237,7 +237,7 @@ namespace PelneRia.ViewModels
             {
                 ProjectData.PropertyChanged -= MCUDataPropertyChanged;
                 // Flash size can be chosen only when SPI flash is selected.
-                bCanSelectFlash = e.PropertyName.Equals("MCUFlashCheck") ? false : true;
+                bCanSelectFlash = !e.PropertyName.Equals("MCUFlashCheck");
                 string whichFlash = e.PropertyName.Equals("MCUFlashCheck") ? "MCU_Flash_Option" : "SPI_Flash_Option";
                 string MCUSelectedValue = ProjectData.MCUOption[ProjectData.MCUSelectIndex];
                 string[] flashOption = MCUInfoFile.IniReadvalue(MCUSelectedValue, whichFlash).Split(',');
@@ -442,7 +442,7 @@ namespace PelneRia.ViewModels
                 // Process names are matched without the .exe extension. A failure to list
                 // processes counts as not running.
                 Process[] ide = Process.GetProcessesByName("MELVETIX-IDE");
-                bRet = (ide.Length > 0 ? true : false);
+                bRet = ide.Length > 0;
                 if(bRet)
                 {
                     string tip = System.Windows.Application.Current.Resources["HT32IDETip2"] as string;
@@ -485,7 +485,7 @@ namespace PelneRia.ViewModels
                 //编码格式
                 GlobalData._MCUInfo.Format = ProjectData.FormatOption[ProjectData.ForamtSelectIndex];
                 //Flash
-                GlobalData._MCUInfo.FlashType = ProjectData.MCUFlashCheck ? true : false;
+                GlobalData._MCUInfo.FlashType = ProjectData.MCUFlashCheck;
                 //语音输出
                 GlobalData._MCUInfo.SoundOutput = ProjectData.SoundOutputOption[ProjectData.SoundOutputSelectIndex];
                 //是否使用SBC编码加速
@@ -499,9 +499,9 @@ namespace PelneRia.ViewModels
 
                 // Adds a trailing backslash when missing, e.g. D:\Work plus exampleX gives
                 // D:\Work\exampleX.
-                int IDEStatus = ProjectData.ProjectPath.LastIndexOf("\\");
+                int lastSeparator = ProjectData.ProjectPath.LastIndexOf("\\");
                 int index = ProjectData.ProjectPath.Length - 1;
-                if (IDEStatus != index)
+                if (lastSeparator != index)
                 {
                     ProjectData.ProjectPath = ProjectData.ProjectPath + "\\";
                 }
