@@ -21,16 +21,16 @@ namespace PelneRia.Views
         private void DataGrid_LoadingRow(object sender, DataGridRowEventArgs e)
         {
             
-            DataGridAutomationPeer peer = new DataGridAutomationPeer(DataGrid0);
+            DataGridAutomationPeer peer = new DataGridAutomationPeer(SentenceGrid);
             var pattern = peer.GetPattern(PatternInterface.Scroll) as ScrollViewerAutomationPeer;
             ScrollViewer sv = pattern.Owner as ScrollViewer;
             // Offsets here count rows, not pixels, so Count - 1 is the last row.
-            sv.ScrollToVerticalOffset(DataGrid0.Items.Count - 1);
+            sv.ScrollToVerticalOffset(SentenceGrid.Items.Count - 1);
 
 
         }
 
-        private void DataGrid0_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        private void SentenceGrid_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
             ViewModel.DataGridLoad(sender, e);
         }
