@@ -43,11 +43,11 @@ namespace HT_PCM12_Encode
           filehead.chk = false;
           // The first three 32-bit words are read little-endian, so the tags compare as reversed
           // byte order.
-          filehead.ChunkID = (UInt32) ((uint) infile[count] | (uint)infile[count + 1] << 8 | (uint)infile[count + 2] << 16 | (uint)infile[count+3] << 24); //RIFF
+          filehead.ChunkID = (uint) infile[count] | (uint)infile[count + 1] << 8 | (uint)infile[count + 2] << 16 | (uint)infile[count+3] << 24; //RIFF
           count += 4;
-          filehead.ChunkSize = (UInt32) ((uint) infile[count] | (uint)infile[count +1] << 8 | (uint)infile[count+2] << 16 | (uint)infile[count+3] << 24); //total byte size 
+          filehead.ChunkSize = (uint) infile[count] | (uint)infile[count +1] << 8 | (uint)infile[count+2] << 16 | (uint)infile[count+3] << 24; //total byte size 
           count += 4;
-          filehead.Format = (UInt32)((uint)infile[count] | (uint)infile[count+1] << 8 | (uint)infile[count + 2] << 16 | (uint)infile[count + 3] << 24); //WAVE
+          filehead.Format = (uint)infile[count] | (uint)infile[count+1] << 8 | (uint)infile[count + 2] << 16 | (uint)infile[count + 3] << 24; //WAVE
           count += 4;
 
           //start chk sub chunkid
@@ -162,8 +162,7 @@ namespace HT_PCM12_Encode
             if (ok_flag == 1){
 
                 byte[] indata = File.ReadAllBytes(input_file_name);
-                wfilehead filehead = new wfilehead();
-                filehead = Chk_Format_new(indata);  
+                wfilehead filehead = Chk_Format_new(indata);  
                 if(filehead.chk == true)
                 {
                     if(filehead.BitsPreSample != 16)
