@@ -19,17 +19,17 @@ namespace MP3ADPCM2WAV
         {
             System.IO.StreamWriter sw;
             System.Collections.Generic.List<string> strOut = new System.Collections.Generic.List<string>();
-            string mp3_FilePath = "example.mp3";
+            string input_FilePath = "example.mp3";
             string wav_FilePath = "example_c.wav";
             int error = 0;
             int tempFile = 0;
 
             if(args.Length==0)
             {
-                using (Mp3FileReader reader = new Mp3FileReader(mp3_FilePath))
+                using (Mp3FileReader reader = new Mp3FileReader(input_FilePath))
                 {
                     strOut.Add(" Input :");
-                    strOut.Add("        File :       " + mp3_FilePath);
+                    strOut.Add("        File :       " + input_FilePath);
                     strOut.Add(string.Format("        Channels :   {0}", reader.WaveFormat.Channels));
                     strOut.Add(string.Format("        SampleRate : {0}", reader.WaveFormat.SampleRate));
                     strOut.Add(string.Format("        DataWidth :  {0} bits", reader.WaveFormat.BitsPerSample));
@@ -70,21 +70,21 @@ namespace MP3ADPCM2WAV
                     string temp_wav = ".wav";
                     string temp_pcm = ".pcm";
                     string temp_m_wav = "_c.wav";
-                    mp3_FilePath = args[0];
+                    input_FilePath = args[0];
                     // The extension test ignores case. The output name swaps the extension for
                     // _c.wav, e.g. song.WAV becomes song_c.wav, so a WAV input is never
                     // overwritten.
                     if (args[0].EndsWith(".mp3", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        wav_FilePath = mp3_FilePath.Substring(0, mp3_FilePath.Length - temp_mp3.Length) + temp_m_wav;
+                        wav_FilePath = input_FilePath.Substring(0, input_FilePath.Length - temp_mp3.Length) + temp_m_wav;
                     }
                     else if (args[0].EndsWith(".wav", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        wav_FilePath = mp3_FilePath.Substring(0, mp3_FilePath.Length - temp_wav.Length) + temp_m_wav;
+                        wav_FilePath = input_FilePath.Substring(0, input_FilePath.Length - temp_wav.Length) + temp_m_wav;
                     }
                     else if (args[0].EndsWith(".pcm", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        wav_FilePath = mp3_FilePath.Substring(0, mp3_FilePath.Length - temp_pcm.Length) + temp_m_wav;
+                        wav_FilePath = input_FilePath.Substring(0, input_FilePath.Length - temp_pcm.Length) + temp_m_wav;
                     }
                     else
                     {
@@ -96,10 +96,10 @@ namespace MP3ADPCM2WAV
 
                     if (error == 0)
                     {
-                        using (MediaFoundationReader reader = new MediaFoundationReader(mp3_FilePath))
+                        using (MediaFoundationReader reader = new MediaFoundationReader(input_FilePath))
                         {
                             strOut.Add(" Input :");
-                            strOut.Add("        File :       " + mp3_FilePath);
+                            strOut.Add("        File :       " + input_FilePath);
                             strOut.Add(string.Format("        Channels :   {0}", reader.WaveFormat.Channels));
                             strOut.Add(string.Format("        SampleRate : {0}", reader.WaveFormat.SampleRate));
                             strOut.Add(string.Format("        DataWidth :  {0} bits", reader.WaveFormat.BitsPerSample));
@@ -114,7 +114,7 @@ namespace MP3ADPCM2WAV
                                 // conversion and the header fix.
                                 goto OutF;
                             }
-                            WaveStream waveStream32;
+                            WaveStream sourceStream;
                             int fs, nC;
                             // 24-bit and 32-bit input is first written as 16-bit to temp.wav in
                             // the working directory. Resampling to the same rate leaves the rate
@@ -137,14 +137,14 @@ namespace MP3ADPCM2WAV
                             // copy instead of the original reader.
                             if (tempFile == 1)
                             {
-                                waveStream32 = new MediaFoundationReader("temp.wav");
+                                sourceStream = new MediaFoundationReader("temp.wav");
                             }
                             else
                             {
-                                waveStream32 = reader;
+                                sourceStream = reader;
                             }
-                            fs = waveStream32.WaveFormat.SampleRate;
-                            nC = waveStream32.WaveFormat.Channels;
+                            fs = sourceStream.WaveFormat.SampleRate;
+                            nC = sourceStream.WaveFormat.Channels;
                             // Convert.ToInt32 throws on non-numeric text. Channel counts above 2
                             // are cut to 2.
                             if (args.Length > 1)
@@ -166,15 +166,15 @@ namespace MP3ADPCM2WAV
                             strOut.Add(string.Format("        DataWidth :  {0} bits", 16));
                             // Conversion runs only if bit depth, rate or channel count differs
                             // from the wanted output. Otherwise the stream is copied directly.
-                            if (waveStream32.WaveFormat.BitsPerSample != 16 || fs != waveStream32.WaveFormat.SampleRate || waveStream32.WaveFormat.Channels != nC)
+                            if (sourceStream.WaveFormat.BitsPerSample != 16 || fs != sourceStream.WaveFormat.SampleRate || sourceStream.WaveFormat.Channels != nC)
                             {
                                 // The conversion stream keeps the source's channel count. Only
                                 // rate and bit depth change there, and any channel change is done
                                 // afterwards by the mono/stereo provider.
-                                if (waveStream32.WaveFormat.Channels >= 2)
+                                if (sourceStream.WaveFormat.Channels >= 2)
                                 {
                                     WaveFormat waveFormat = new WaveFormat(fs, 16, 2);
-                                    using (WaveFormatConversionStream conversionStream = new WaveFormatConversionStream(waveFormat, waveStream32))
+                                    using (WaveFormatConversionStream conversionStream = new WaveFormatConversionStream(waveFormat, sourceStream))
                                     {
                                         if (nC == 1)
                                         {
@@ -194,7 +194,7 @@ namespace MP3ADPCM2WAV
                                 else
                                 {
                                     WaveFormat waveFormat = new WaveFormat(fs, 16, 1);
-                                    using (WaveFormatConversionStream conversionStream = new WaveFormatConversionStream(waveFormat, waveStream32))
+                                    using (WaveFormatConversionStream conversionStream = new WaveFormatConversionStream(waveFormat, sourceStream))
                                     {
                                         if (nC == 2)
                                         {
@@ -214,11 +214,11 @@ namespace MP3ADPCM2WAV
                             }
                             else
                             {
-                                WaveFileWriter.CreateWaveFile(wav_FilePath, waveStream32);
+                                WaveFileWriter.CreateWaveFile(wav_FilePath, sourceStream);
                             }
                             // The reader on temp.wav is not the using block's, so it is closed here.
                             if (tempFile == 1)
-                                waveStream32.Dispose();
+                                sourceStream.Dispose();
                         }
 
                         //Shrink fmt chunk to 16 bytes
@@ -275,9 +275,9 @@ namespace MP3ADPCM2WAV
                                             // copied as-is. Later bytes are read removeChunkSize
                                             // further on, which closes the gap left by the cut.
                                             if (i < (subchunk1Size+20))
-                                                w.Write((byte)data[i]);
+                                                w.Write(data[i]);
                                             else
-                                                w.Write((byte)data[i+ removeChunkSize]);
+                                                w.Write(data[i+ removeChunkSize]);
                                         }
                                         w.Close();
                                         fs.Close();
